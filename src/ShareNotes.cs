@@ -125,6 +125,7 @@ namespace CalraNex
 	            {
 	            	listboxPlayList.SelectedItem = playListPraExcluirOuAddMusic;
             		listboxPlayList.ScrollTo(playListPraExcluirOuAddMusic, ScrollToPosition.Start, true);
+            		listboxPlayList_ItemTapped(null, null);
 	            }
 	            else
 	            {
@@ -283,7 +284,7 @@ namespace CalraNex
 				{
 					flagAchou = true;
 					
-					if (playlist != playlistOld)
+					if (listaPlaylists.IndexOf(playlist) > listaPlaylists.IndexOf(playlistOld))
 					{
 						listboxPlayList.SelectedItem = playlist;
 						listboxPlayList.ScrollTo(playlist, ScrollToPosition.Start, true);
