@@ -169,9 +169,8 @@ namespace CalraNex
 			listboxPlayList.ItemsSource = null;
 			
 			// With no notes yet the first name is "#1".
-			int tamanho = listaPlaylists.Count;
 			int tam = 1;
-			if (tamanho > 0)
+			if (listaPlaylists.Count > 0)
 			{
 				// New names continue from the first list entry, e.g. "#7" at the top gives "#8";
 				// Substring(1) drops the '#', and a first name not of the form "#<number>" makes
